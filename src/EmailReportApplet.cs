@@ -155,9 +155,8 @@ namespace Welririx.Core.ReportManagement
         
         if(DeliveryMethod == ReportEmailDeliveryMethod.Attachment)
         {
-          // This keeps only the part after the last backslash, so "C:\exp\r.pdf" shows as "r.pdf".
-          // Forward slashes are not split.
-          string reportName = ExportPath.Substring(ExportPath.LastIndexOf("\\") + 1);
+          // This keeps only the file's name, so "C:\exp\r.pdf" or "/exp/r.pdf" shows as "r.pdf".
+          string reportName = ExportPath.Substring(ExportPath.LastIndexOfAny(new[] { '\\', '/' }) + 1);
           FindControl<EditBox>("attachmentsEditBox").Text = reportName;
           if (!fileExtension.EndsWith(".htm") && !fileExtension.EndsWith(".html"))
           {
@@ -292,6 +291,8 @@ namespace Welririx.Core.ReportManagement
     /// <see cref="Welririx.UI.Web.VisualApplet.CleanUp()" />
     public override Result CleanUp()
     {
+      // The path is read before the base cleanup clears this applet's state.
+      string exportPath = ExportPath;
       Result result = base.CleanUp();
       try
       {
@@ -299,7 +300,7 @@ namespace Welririx.Core.ReportManagement
         {
           // The export path is returned to the parent's callback, which deletes the file. This
           // only happens if the base cleanup succeeded.
-          result = CallAppletReturnDelegate(ExportPath);
+          result = CallAppletReturnDelegate(exportPath);
         }
 
       }

@@ -682,13 +682,11 @@ namespace Welririx.Core.ReportManagement
       Result result = Result.Success;
       try
       {
-        // CleanUp runs first and clears state, so the ConfigReportEngine getter below may already
-        // return null.
-        result = CleanUp();
-
+        // The engine is disposed before CleanUp clears the state that holds it.
         if(ConfigReportEngine != null)
           ConfigReportEngine.Dispose();
-        
+
+        result = CleanUp();
       }
       catch (Exception ex)
       {

@@ -167,8 +167,12 @@ namespace Welririx.UI.Web.Controls
     {
       set
       {
-        TextMode = value == TextFormats.DateTime ? TextBoxMode.Date : value == TextFormats.GeneralText ? TextBoxMode.SingleLine : TextBoxMode.Number;
-        if (TextMode == TextBoxMode.Number)
+        if (value == TextFormats.GeneralText)
+          return;
+        // Mono's TextBox renders no type for these modes.
+        TextMode = value == TextFormats.DateTime ? TextBoxMode.Date : TextBoxMode.Number;
+        Attributes["type"] = value == TextFormats.DateTime ? "date" : "number";
+        if (value != TextFormats.DateTime)
           Attributes["step"] = value == TextFormats.Integer ? "1" : "any";
       }
     }
