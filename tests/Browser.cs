@@ -34,7 +34,7 @@ namespace Welririx.ReportManagement.Tests
         Dictionary<string, string> attributes = Regex.Matches(input.Groups[1].Value, "(\\w+)=\"([^\"]*)\"").Cast<Match>().ToDictionary(item => item.Groups[1].Value, item => WebUtility.HtmlDecode(item.Groups[2].Value));
         string type = attributes.ContainsKey("type") ? attributes["type"] : "text";
         if (attributes.ContainsKey("name") && (type != "checkbox" || attributes.ContainsKey("checked")) && type != "submit" && type != "button")
-          form[attributes["name"]] = attributes.ContainsKey("value") ? attributes["value"] : "on";
+          form[attributes["name"]] = attributes.ContainsKey("value") ? attributes["value"] : type == "checkbox" ? "on" : "";
       }
       foreach (Match textArea in Regex.Matches(page, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
         form[textArea.Groups[1].Value] = WebUtility.HtmlDecode(textArea.Groups[2].Value);
