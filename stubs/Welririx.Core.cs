@@ -32,8 +32,9 @@ namespace Welririx.Core
       Message = message;
     }
 
+    /// <summary>A ResultException keeps the code of the result it carries.</summary>
     public Result(long code, ResultSeverity severity, Exception exception)
-      : this(code, severity, exception.Message)
+      : this(exception is ResultException ? ((ResultException)exception).Result.Code : code, severity, exception.Message)
     {
       ServerApplication.LogEntry(severity, exception.ToString());
     }

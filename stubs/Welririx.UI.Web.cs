@@ -22,7 +22,6 @@ namespace Welririx.UI.Web
 {
   public class User
   {
-    [System.Xml.Serialization.XmlAttribute] public string Name { get; set; }
     [System.Xml.Serialization.XmlAttribute] public int[] AccessIds { get; set; }
 
     public bool HasAccess(int accessId)

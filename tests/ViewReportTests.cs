@@ -64,7 +64,7 @@ namespace Welririx.ReportManagement.Tests
       Assert.Contains("Accounts: 101, 103", Report(result));
 
       string none = browser.Post("/Host.aspx", host, "viewScreenReportButton", "x", "screenReportIdList", "SelectedAccounts");
-      Assert.Contains("Warning -1: Select at least one row for this report.", none);
+      Assert.Contains("Warning 32029: Select at least one row for this report.", none);
       Assert.Null(Browser.Opened(none));
     }
 
