@@ -262,10 +262,15 @@ namespace Welririx.Core.ReportManagement
         // editor both produce HTML.
         email.Message.IsBodyHtml = true;
 
-        email.SendMail();
-
-        // free all resources consumed while sending attachment
-        email.Attachments.Dispose();
+        try
+        {
+          email.SendMail();
+        }
+        finally
+        {
+          // free all resources consumed while sending attachment, also when the send fails
+          email.Attachments.Dispose();
+        }
         
         // This runs only after a successful send. If the send fails, the dialog stays open for a
         // retry.
