@@ -98,7 +98,7 @@ namespace Welririx.Core.ReportManagement
             }
             catch (Exception ex)
             {
-                result = new Result(-1L, ResultSeverity.Error, ex);
+                result = new Result(-1, ResultSeverity.Error, ex);
             }
             return result;
         }
@@ -113,7 +113,7 @@ namespace Welririx.Core.ReportManagement
             }
             catch (Exception ex)
             {
-                result = new Result(-1L, ResultSeverity.Error, ex);
+                result = new Result(-1, ResultSeverity.Error, ex);
             }
             return result;
         }
@@ -228,7 +228,7 @@ namespace Welririx.Core.ReportManagement
             }
             catch (Exception ex)
             {
-                result = new Result(-1L, ResultSeverity.Error, ex);
+                result = new Result(-1, ResultSeverity.Error, ex);
             }
             return result;
         }
@@ -260,7 +260,7 @@ namespace Welririx.Core.ReportManagement
             }
             catch (Exception ex)
             {
-                result = new Result(-1L, ResultSeverity.Error, ex);
+                result = new Result(-1, ResultSeverity.Error, ex);
             }
             return result;
         }
