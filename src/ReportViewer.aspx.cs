@@ -39,8 +39,8 @@ namespace Welririx.Core.ReportManagement
 
         private string GetReportProviderViewerUrl(string parentAppletId)
         {
-            var config = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, "ConfigReportEngine");
-            var reportProvider = config.ReportProvider as IViewReportProvider;
+            var configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, "ConfigReportEngine");
+            var reportProvider = configReportEngine.ReportProvider as IViewReportProvider;
 
             // The leading slashes are trimmed and the application path's trailing slash removed,
             // so the joined URL has exactly one slash. Example: "/app/" and "/v.aspx" become

@@ -34,9 +34,9 @@ namespace Welririx.Core.ReportManagement.ReportProviderViewers
         {
             // parentAppletId selects the session entry for this applet, so several report applets
             // can run in the same session.
-            string applicationId = Request.QueryString["parentAppletId"];
+            string parentAppletId = Request.QueryString["parentAppletId"];
 
-            ConfigReportEngine configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(applicationId, "ConfigReportEngine");
+            ConfigReportEngine configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, "ConfigReportEngine");
             var reportProvider = configReportEngine.ReportProvider as IEmbeddedViewReportProvider<Microsoft.Reporting.WebForms.ReportViewer>;
 
             ssrsReportViewerControl.ServerReport.ReportServerUrl = reportProvider.PhysicalReport.ServerReport.ReportServerUrl;
