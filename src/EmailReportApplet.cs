@@ -112,7 +112,7 @@ namespace Welririx.Core.ReportManagement
         // The engine is read from the parent's session under the key that ReportManagementApplet
         // stores it with. A null result leads to a NullReferenceException, which becomes an Error
         // result.
-        ConfigReportEngine configReport = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, "ConfigReportEngine");
+        ConfigReportEngine configReport = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, ReportManagementApplet.ConfigReportEngineStateId);
         string deliveryMethod = configReport.Configuration.EmailDeliveryMethod;
         // An empty delivery method in the configuration counts as "None", the same rule that
         // GetDestination uses in the parent.

@@ -35,8 +35,8 @@ namespace Welririx.Core.ReportManagement
   public class ReportManagementApplet : ChildVisualApplet
   {
     /// <summary>
-    /// These keys are internal because EmailReportApplet reads them from this applet's state and
-    /// session.
+    /// These keys are internal because EmailReportApplet and the viewer pages read them from this
+    /// applet's state and session.
     /// </summary>
     internal const string ConfigReportEngineStateId = "ConfigReportEngine";
     internal const string EmailRecipientStateId = "EmailRecipient";

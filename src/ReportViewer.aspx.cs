@@ -39,7 +39,7 @@ namespace Welririx.Core.ReportManagement
 
         private string GetReportProviderViewerUrl(string parentAppletId)
         {
-            var configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, "ConfigReportEngine");
+            var configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, ReportManagementApplet.ConfigReportEngineStateId);
             var reportProvider = configReportEngine.ReportProvider as IViewReportProvider;
 
             // The leading slashes are trimmed and the application path's trailing slash removed,

@@ -36,7 +36,7 @@ namespace Welririx.Core.ReportManagement.ReportProviderViewers
             // can run in the same session.
             string parentAppletId = Request.QueryString["parentAppletId"];
 
-            ConfigReportEngine configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, "ConfigReportEngine");
+            ConfigReportEngine configReportEngine = SessionUtils.GetSessionValue<ConfigReportEngine>(parentAppletId, ReportManagementApplet.ConfigReportEngineStateId);
             var reportProvider = configReportEngine.ReportProvider as IEmbeddedViewReportProvider<Microsoft.Reporting.WebForms.ReportViewer>;
 
             ssrsReportViewerControl.ServerReport.ReportServerUrl = reportProvider.PhysicalReport.ServerReport.ReportServerUrl;
