@@ -10,7 +10,7 @@ using Xunit;
 namespace Welririx.ReportManagement.Tests
 {
   /// <summary>
-  /// Job 5, export and email, from the host example; its export checks through the applets in this process.
+  /// Export and email, from the host example; its export checks through the applets in this process.
   /// </summary>
   public class EmailReportTests : IDisposable
   {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Welririx.ReportManagement.Tests
 {
   /// <summary>
-  /// Job 3, the report options dialog, as a user runs it from the host example.
+  /// The report options dialog, as a user runs it from the host example.
   /// </summary>
   public class ReportOptionsTests
   {

@@ -5,7 +5,8 @@ using Xunit;
 namespace Welririx.ReportManagement.Tests
 {
   /// <summary>
-  /// Jobs 1, 2 and 4 as a user runs them from the host example (Host.aspx) in the started application.
+  /// Viewing a report by id or from a calling screen, and the viewer, as a user runs them from the
+  /// host example (Host.aspx) in the started application.
   /// </summary>
   public class ViewReportTests
   {
