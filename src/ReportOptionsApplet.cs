@@ -157,7 +157,7 @@ namespace Welririx.Core.ReportManagement
 
         private void AddCheckBox(ReportParameter parameter)
         {
-            GroupArea crtlGroupArea = FindControl("gaOptions") as GroupArea;
+            GroupArea ctrlGroupArea = FindControl("gaOptions") as GroupArea;
 
             Welririx.UI.Web.Controls.CheckBox ctrlCheckBox = new Welririx.UI.Web.Controls.CheckBox();
             ctrlCheckBox.Text = parameter.DisplayName;
@@ -166,7 +166,7 @@ namespace Welririx.Core.ReportManagement
             ctrlCheckBox.ID = "option_" + parameter.ParameterName;
             ctrlCheckBox.Width = Unit.Parse("300px");
 
-            crtlGroupArea.PositionedControls.AddControlRow(ctrlCheckBox);
+            ctrlGroupArea.PositionedControls.AddControlRow(ctrlCheckBox);
         }
 
         private void AddEditBox(ReportParameter parameter, EditBox.TextFormats format) 
@@ -176,7 +176,7 @@ namespace Welririx.Core.ReportManagement
 
         private void AddEditBox(ReportParameter parameter, EditBox.TextFormats format, bool hasPopupButton)
         {
-            GroupArea crtlGroupArea = FindControl("gaOptions") as GroupArea;
+            GroupArea ctrlGroupArea = FindControl("gaOptions") as GroupArea;
 
             EditBox ctrlEditBox = new EditBox();
             ctrlEditBox.LabelText = parameter.DisplayName;
@@ -187,7 +187,7 @@ namespace Welririx.Core.ReportManagement
             ctrlEditBox.ID = "option_" + parameter.ParameterName;
             ctrlEditBox.Width = Unit.Parse("300px");
 
-            crtlGroupArea.PositionedControls.AddControlRow(ctrlEditBox);
+            ctrlGroupArea.PositionedControls.AddControlRow(ctrlEditBox);
         }
 
         /// <summary>

@@ -21,8 +21,8 @@ namespace Welririx.Core.ReportManagement.ReportProviderViewers
         /// Matches messages that mention keyword, supported and version in that order, with the
         /// first letter of each case-insensitive.
         /// </summary>
-        private const string isDPEHandlingVersionRexexExpression = "^.*[Kk]eyword.*[Ss]upported.*[Vv]ersion.*";
-        private static Regex _isDPEHandlingVersionRegex = new Regex(isDPEHandlingVersionRexexExpression, RegexOptions.Compiled);
+        private const string isDPEHandlingVersionRegexExpression = "^.*[Kk]eyword.*[Ss]upported.*[Vv]ersion.*";
+        private static Regex _isDPEHandlingVersionRegex = new Regex(isDPEHandlingVersionRegexExpression, RegexOptions.Compiled);
 
         /// <summary>
         /// Method that will be called when report viewer page is loaded 
