@@ -17,7 +17,7 @@ using Welririx.Core.Report.Management.Data;
 
 namespace Welririx.Core.ReportManagement
 {
-  #region ReportManagmentApplet
+  #region ReportManagementApplet
 
   /// <summary>
   /// Report applet which launches reports according to given report id that is defined in config.
@@ -27,7 +27,7 @@ namespace Welririx.Core.ReportManagement
   /// <example>
   /// <code>
   /// /* code in child applet */
-  /// ChidApp = LoadApplet("Welririx.Core.ReportManagement.ReportManagementApplet");
+  /// ChildApp = LoadApplet("Welririx.Core.ReportManagement.ReportManagementApplet");
   /// ChildApp.InitView(reportId, ParentAppletId, etc);
   /// </code>
   /// </example>
